@@ -26,7 +26,7 @@ namespace Encore.DeviceDefinitions
                 // encrypt the device definition
                 var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
                 byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-                byte[] hold = { (byte)53, (byte)101, (byte)100, (byte)101, (byte)66, (byte)65, (byte)107, (byte)101 };
+                byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
                 encryptor.IV = hold;
                 var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 
@@ -99,7 +99,7 @@ namespace Encore.DeviceDefinitions
                 // encrypt the schema
                 var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
                 byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-                byte[] hold = { (byte)53, (byte)101, (byte)100, (byte)101, (byte)66, (byte)65, (byte)107, (byte)101 };
+                byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
                 encryptor.IV = hold;
                 var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 
@@ -124,7 +124,7 @@ namespace Encore.DeviceDefinitions
             // encrypt the encoding definition
             var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
             byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-            byte[] hold = { (byte)53, (byte)101, (byte)100, (byte)101, (byte)66, (byte)65, (byte)107, (byte)101 };
+            byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
             encryptor.IV = hold;
             var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 
@@ -146,7 +146,7 @@ namespace Encore.DeviceDefinitions
             // encrypt the translation
             var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
             byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-            byte[] hold = { (byte)53, (byte)101, (byte)100, (byte)101, (byte)66, (byte)65, (byte)107, (byte)101 };
+            byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
             encryptor.IV = hold;
             var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 

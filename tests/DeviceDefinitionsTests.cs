@@ -22,7 +22,7 @@ namespace Encore.DeviceDefinitions.Tests
         // the framework's own triple DES under the callers' key (8 zero bytes, three times) and IV
         private static string Encrypted(string xml)
         {
-            byte[] hold = { (byte)53, (byte)101, (byte)100, (byte)101, (byte)66, (byte)65, (byte)107, (byte)101 };
+            byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
             var bytes = Encoding.UTF8.GetBytes(xml);
             using (var transform = TripleDES.Create().CreateEncryptor(new byte[24], hold))
             {
