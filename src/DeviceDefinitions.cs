@@ -26,8 +26,8 @@ namespace Encore.DeviceDefinitions
                 // encrypt the device definition
                 var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
                 byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-                byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
-                encryptor.IV = hold;
+                byte[] iv = { 53, 101, 100, 101, 66, 65, 107, 101 };
+                encryptor.IV = iv;
                 var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 
                 return Convert.ToBase64String(encryptedBytes);
@@ -99,8 +99,8 @@ namespace Encore.DeviceDefinitions
                 // encrypt the schema
                 var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
                 byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-                byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
-                encryptor.IV = hold;
+                byte[] iv = { 53, 101, 100, 101, 66, 65, 107, 101 };
+                encryptor.IV = iv;
                 var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 
                 return Convert.ToBase64String(encryptedBytes);
@@ -124,8 +124,8 @@ namespace Encore.DeviceDefinitions
             // encrypt the encoding definition
             var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
             byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-            byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
-            encryptor.IV = hold;
+            byte[] iv = { 53, 101, 100, 101, 66, 65, 107, 101 };
+            encryptor.IV = iv;
             var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 
             return Convert.ToBase64String(encryptedBytes);
@@ -146,8 +146,8 @@ namespace Encore.DeviceDefinitions
             // encrypt the translation
             var encryptor = new Encryptor(EncryptionAlgorithm.TripleDes);
             byte[] key = { 0, 0, 0, 0, 0, 0, 0, 0 };
-            byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
-            encryptor.IV = hold;
+            byte[] iv = { 53, 101, 100, 101, 66, 65, 107, 101 };
+            encryptor.IV = iv;
             var encryptedBytes = encryptor.Encrypt(Encoding.UTF8.GetBytes(doc.InnerXml.ToString()), key);
 
             return Convert.ToBase64String(encryptedBytes);

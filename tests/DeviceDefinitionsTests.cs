@@ -22,9 +22,9 @@ namespace Encore.DeviceDefinitions.Tests
         // the framework's own triple DES under the callers' key (8 zero bytes, three times) and IV
         private static string Encrypted(string xml)
         {
-            byte[] hold = { 53, 101, 100, 101, 66, 65, 107, 101 };
+            byte[] iv = { 53, 101, 100, 101, 66, 65, 107, 101 };
             var bytes = Encoding.UTF8.GetBytes(xml);
-            using (var transform = TripleDES.Create().CreateEncryptor(new byte[24], hold))
+            using (var transform = TripleDES.Create().CreateEncryptor(new byte[24], iv))
             {
                 return Convert.ToBase64String(transform.TransformFinalBlock(bytes, 0, bytes.Length));
             }
